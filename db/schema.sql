@@ -1,0 +1,5 @@
+CREATE TABLE IF NOT EXISTS account (
+    idPlayer INT AUTO_INCREMENT PRIMARY KEY,
+    pseudo VARCHAR(32) NOT NULL UNIQUE,
+    password CHAR(64) NOT NULL
+);
