@@ -16,6 +16,8 @@ public static class Scenes
         ("Panzer", new[] { "Grey", "Black", "Red", "Camo" }),
     };
 
+    public static readonly string database = Environment.GetEnvironmentVariable("TANKS_DB") ?? "Server=localhost;Database=tanks;User ID=tanks;Password=tanks";
+
     public static void Register()
     {
         GameObject explosion = new GameObject("Explosion", e => e.AddComponent<ParticleSystem>());
@@ -77,7 +79,7 @@ public static class Scenes
     {
         GameObject canvas = Make("Canvas");
         GameObject bdd = Make("BDDManager");
-        Wire(bdd.AddComponent<BDDReadAndWrite>(), ("connectionString", Environment.GetEnvironmentVariable("TANKS_DB") ?? "Server=localhost;Database=tanks;User ID=tanks;Password=tanks"));
+        Wire(bdd.AddComponent<BDDReadAndWrite>(), ("connectionString", database));
         InputField pseudo = Make("Pseudo", canvas).AddComponent<InputField>();
         InputField password = Make("Password", canvas).AddComponent<InputField>();
         Text error = Make("ErrorText", canvas).AddComponent<Text>();

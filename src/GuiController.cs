@@ -32,6 +32,7 @@ public class GuiController : MonoBehaviour
         statutServerText = GameObject.Find("ServerStatuText").GetComponent<Text>();
         masterStatut = GameObject.Find("masterStatut").GetComponent<Text>();
         playerData = GameObject.Find("PlayerData");
+        PhotonNetwork.ConnectUsingSettings("alpha");
      
     }
 
