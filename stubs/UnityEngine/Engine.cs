@@ -53,17 +53,17 @@ public static class Engine
         catch (TargetInvocationException e) { Debug.Log(e.InnerException); }
     }
 
-    public static void Broadcast(string message, params object[] args)
+    public static void Broadcast(string message)
     {
-        foreach (MonoBehaviour behaviour in Live<MonoBehaviour>()) Send(behaviour, message, args);
+        foreach (MonoBehaviour behaviour in Live<MonoBehaviour>()) Send(behaviour, message);
     }
 
-    static IEnumerable<MonoBehaviour> Running() => Live<MonoBehaviour>().Where(b => b.enabled);
+    static IEnumerable<MonoBehaviour> Running() => Live<MonoBehaviour>().Where(b => b.enabled && b.started);
 
     public static void Frame()
     {
         Wake();
-        foreach (MonoBehaviour behaviour in Running().Where(b => !b.started))
+        foreach (MonoBehaviour behaviour in Live<MonoBehaviour>().Where(b => b.enabled && !b.started))
         {
             behaviour.started = true;
             Send(behaviour, "Start");
