@@ -97,11 +97,13 @@ public class ArenaTests
         float turned = Find("Windmill").transform.rotation.eulerAngles.y;
         Run(10);
         Assert.Equal(turned + 45 * 0.2f, Find("Windmill").transform.rotation.eulerAngles.y, 3);
+        // A shell fired backwards hits nothing, so it is still flying when the second player looks.
+        tank.transform.FindChild("BaseCanon").Rotate(0, 180, 0);
         Input.keys.Add(KeyCode.Mouse0);
         Run(1);
         Input.keys.Clear();
 
-        string other = SecondPlayer("Garage", "run 5\nclick Play\nrun 20\nshow\npress Z\nmouse X 5\nrun 40");
+        string other = SecondPlayer("Garage", "run 5\nclick Play\nrun 40\nshow\npress Z\nmouse X 5\nrun 40");
         Assert.Contains("Sherman(Clone)/Hull (0.00, 0.00, 0.00) (0.00, 0.00, 0.00) materials ShermanNavy", other);
         Assert.Matches(@"Shell\(Clone\)/Trail .* color Fire", other);
         GameObject copy = Find("Tiger(Clone)");
@@ -164,7 +166,7 @@ public class LobbyTests
         Assert.True(Find("Tiger(Clone)").GetComponent<TankControler>().enabled);
 
         // The second player sees "test" listed, fails to create it again, then joins it.
-        string[] shows = SecondPlayer("Lobby", "run 20\nshow\nclick btCreat\nrun 20\nshow\nclick btRejoindre\nrun 20\nshow").Split("Main Camera ");
+        string[] shows = SecondPlayer("Lobby", "run 40\nshow\nclick btCreat\nrun 20\nshow\nclick btRejoindre\nrun 20\nshow").Split("Main Camera ");
         Assert.Matches("roomName .* text \"test\"", shows[1]);
         Assert.Contains("btRejoindre", shows[1]);
         Assert.Contains("Statut : JoinedLobby", shows[2]);
