@@ -93,12 +93,13 @@ public static class Engine
     {
         foreach (Rigidbody body in Live<Rigidbody>()) body.transform.position += body.velocity * Time.deltaTime;
         var colliders = Live<Collider>().ToArray();
+        Rigidbody[] bodies = colliders.Select(Body).ToArray();
         var now = new HashSet<(Collider, Collider)>();
         for (int i = 0; i < colliders.Length; i++)
             for (int j = i + 1; j < colliders.Length; j++)
             {
                 Collider a = colliders[i], b = colliders[j];
-                Rigidbody bodyA = Body(a), bodyB = Body(b);
+                Rigidbody bodyA = bodies[i], bodyB = bodies[j];
                 if (bodyA == bodyB || (bodyA?.velocity.magnitude ?? 0) + (bodyB?.velocity.magnitude ?? 0) == 0) continue;
                 if ((a.transform.position - b.transform.position).magnitude >= a.radius + b.radius) continue;
                 now.Add((a, b));
