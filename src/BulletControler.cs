@@ -49,8 +49,12 @@ public class BulletControler : MonoBehaviour
         if (col.transform.tag != "canon" && col.transform.tag != "myTank"){
             speed = 0;
             GameObject _explosion = GameObject.Instantiate(explosionParticlePrefabs, transform.position, Quaternion.identity);
-            // Destroy is local; every client destroys its own copy on its own trigger.
-            Destroy(transform.gameObject);
+            // The owner's network destroy also drops the spawn and its buffered colour from the
+            // room, so later joiners don't get the shell back; the others destroy their own copy.
+            if (_view.isMine)
+                PhotonNetwork.Destroy(transform.gameObject);
+            else
+                Destroy(transform.gameObject);
         }
         else if (col.transform.tag == "myTank"){
             Debug.Log(col.GetComponent<PhotonView>().viewID);

@@ -68,7 +68,7 @@ public class TankControler : MonoBehaviour
     void Start()
     {
         // Also requires _view.isMine, since the transforms above are only set for the owner.
-        if (isOnline) {
+        if (isOnline && _view.isMine) {
             Vector3 dirCamera = _lookCamera.position - _mainCamera.position;
 
             _mainCamera.position = _targetCamera.position;
@@ -87,11 +87,10 @@ public class TankControler : MonoBehaviour
         if (_view.isMine) {
 
             if (Input.GetKey(KeyCode.Z)) {
-                // Velocity is scaled by deltaTime, so the actual speed changes with frame rate.
-                rb.velocity = transform.forward * Time.deltaTime * speed;
+                rb.velocity = transform.forward * speed;
             }
             else if (Input.GetKey(KeyCode.S)) {
-                rb.velocity = transform.forward * -Time.deltaTime * speed;
+                rb.velocity = transform.forward * -speed;
             }
 
             if (Input.GetKey(KeyCode.D))

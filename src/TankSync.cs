@@ -20,6 +20,8 @@ public class TankSync : MonoBehaviour
         _myTransform = transform;
         _baseCanonTransform = _myTransform.FindChild("BaseCanon");
         _pivotCanonTransform = _baseCanonTransform.FindChild("PivotCanon");
+        // A remote copy holds its spawn position until the first update arrives.
+        _syncPos = _myTransform.position;
 
     }
 

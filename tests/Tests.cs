@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 using UnityEngine;
 using UnityEngine.UI;
@@ -97,7 +98,12 @@ public class ArenaTests
         float turned = Find("Windmill").transform.rotation.eulerAngles.y;
         Run(10);
         Assert.Equal(turned + 45 * 0.2f, Find("Windmill").transform.rotation.eulerAngles.y, 3);
-        // A shell fired backwards hits nothing, so it is still flying when the second player looks.
+        // A shell that exploded on the wall is gone for a later joiner; one fired backwards hits
+        // nothing, so it is still flying when the second player looks.
+        Input.keys.Add(KeyCode.Mouse0);
+        Run(1);
+        Input.keys.Clear();
+        RunUntil(() => Find("Shell(Clone)") == null);
         tank.transform.FindChild("BaseCanon").Rotate(0, 180, 0);
         Input.keys.Add(KeyCode.Mouse0);
         Run(1);
@@ -105,7 +111,7 @@ public class ArenaTests
 
         string other = SecondPlayer("Garage", "run 5\nclick Play\nrun 40\nshow\npress Z\nmouse X 5\nrun 40");
         Assert.Contains("Sherman(Clone)/Hull (0.00, 0.00, 0.00) (0.00, 0.00, 0.00) materials ShermanNavy", other);
-        Assert.Matches(@"Shell\(Clone\)/Trail .* color Fire", other);
+        Assert.Single(Regex.Matches(other, @"Shell\(Clone\)/Trail .* color Fire"));
         GameObject copy = Find("Tiger(Clone)");
         Assert.False(copy.GetComponent<PhotonView>().isMine);
         Assert.Equal("TigerGreen", Skin(copy));
@@ -122,7 +128,7 @@ public class ArenaTests
         Input.axes["Mouse Y"] = 10;
         Run(50);
         Input.axes["Mouse Y"] = 0;
-        Assert.True(tank.transform.position.z > 0.05f);
+        Assert.True(tank.transform.position.z > 4.5f);
         Assert.Equal(5, tank.transform.rotation.eulerAngles.y, 2);
         Assert.Equal(0, baseCanon.forward.x, 3);
         Assert.Equal(10, baseCanon.FindChild("PivotCamera").rotation.eulerAngles.z, 2);

@@ -104,6 +104,13 @@ public static class PhotonNetwork
         return instance;
     }
 
+    // Removes the object here and on the others, and its spawn and buffered calls from the room.
+    public static void Destroy(GameObject target)
+    {
+        Send(new object[] { "all", "destroy" }.Concat(Views(target.transform).Select(view => (object)view.viewID)).ToArray());
+        Object.Destroy(target);
+    }
+
     static IEnumerable<PhotonView> Views(Transform t) =>
         t.gameObject.GetComponents<PhotonView>().Concat(t.Cast<Transform>().SelectMany(Views));
 
@@ -145,6 +152,7 @@ public static class PhotonNetwork
                 case "joinFail": connectionStateDetailed = ClientState.JoinedLobby; Engine.Broadcast("OnPhotonJoinRoomFailed"); break;
                 case "inst": Spawn((int)m[1], (int)m[2], (string)m[3], (Vector3)m[4], (Quaternion)m[5]); break;
                 case "rpc": Call(PhotonView.Find((int)m[1]), (string)m[2], m.Skip(3).ToArray()); break;
+                case "destroy": if (PhotonView.Find((int)m[1]) is PhotonView view) Object.Destroy(view.gameObject); break;
                 case "sync": Serialize(PhotonView.Find((int)m[1]), new PhotonStream { values = m.Skip(2).ToList() }); break;
             }
         if (connectionStateDetailed != ClientState.Joined) return;

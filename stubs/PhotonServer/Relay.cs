@@ -85,6 +85,8 @@ public class Relay
                 if (player.room == null) break;
                 string payload = string.Join("\t", parts.Skip(1));
                 if (command == "buf") player.room.buffer.Add(payload);
+                // A network destroy drops the spawn and the calls buffered for its views.
+                if (parts[1] == "sdestroy") player.room.buffer.RemoveAll(e => parts.Skip(2).Contains(e.Split('\t')[e.StartsWith("sinst") ? 2 : 1]));
                 foreach (Player other in player.room.players.Where(p => p != player)) tell(other, payload);
                 break;
         }
