@@ -48,7 +48,7 @@ public class BulletControler : MonoBehaviour
         // explode.
         if (col.transform.tag != "canon" && col.transform.tag != "myTank"){
             speed = 0;
-            GameObject _explosion = GameObject.Instantiate(explosionParticlePrefabs, transform.position, Quaternion.identity);
+            GameObject.Instantiate(explosionParticlePrefabs, transform.position, Quaternion.identity);
             // The owner's network destroy also drops the spawn and its buffered colour from the
             // room, so later joiners don't get the shell back; the others destroy their own copy.
             if (_view.isMine)
